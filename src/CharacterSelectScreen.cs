@@ -1,5 +1,4 @@
 using System.Linq;
-using LoversQuarrel.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
