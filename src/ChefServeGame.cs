@@ -16,7 +16,7 @@ namespace LoversQuarrel
     [CreateAssetMenu(menuName = "Милые бранятся/Работа/Повар: раздача", fileName = "Work_ChefServe")]
     public class ChefServeData : WorkGameData
     {
-        public override WorkGame Create(RectTransform area, RunState run) => Spawn<ChefServeGame>(this, area, run);
+        public override WorkGame Create(RectTransform area, RunState run) => WorkGame.Spawn<ChefServeGame>(this, area, run);
 
         public List<string> dishes = new List<string> { "🍝", "🍔", "🍣", "🥗" };
         public List<string> guests = new List<string> { "🧑", "👩", "👨", "🧓", "👵" };

@@ -31,7 +31,7 @@ namespace LoversQuarrel
     [CreateAssetMenu(menuName = "Милые бранятся/Работа/Повар: мойка", fileName = "Work_ChefWash")]
     public class ChefWashData : WorkGameData
     {
-        public override WorkGame Create(RectTransform area, RunState run) => Spawn<ChefWashGame>(this, area, run);
+        public override WorkGame Create(RectTransform area, RunState run) => WorkGame.Spawn<ChefWashGame>(this, area, run);
 
         public List<DirtyDish> dishes = new List<DirtyDish>();
         [Range(1, 4)] public int slots = 3;

@@ -71,7 +71,7 @@ namespace LoversQuarrel
             {
                 // Draw takes from the end of the list, so reversing makes the tutorial deal the
                 // deck in its listed order.
-                DrawPile.AddRange(run.deck.Reverse());
+                DrawPile.AddRange(Enumerable.Reverse(run.deck));
                 eventRound = -1;
             }
             else

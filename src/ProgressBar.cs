@@ -9,9 +9,9 @@ namespace LoversQuarrel
         private Image fill;
         private TextMeshProUGUI text;
 
-        public static ProgressBar Create(Transform parent, string name, Color color, Color back, float fontSize = 26f)
+        public static ProgressBar Create(Transform parent, string name, Color color, Color? back = null, float fontSize = 26f)
         {
-            var rt = UIKit.Panel(parent, name, back, raycast: false);
+            var rt = UIKit.Panel(parent, name, back ?? Theme.Background, raycast: false);
             var bar = rt.gameObject.AddComponent<ProgressBar>();
             bar.fill = UIKit.Panel(rt.transform, "Fill", color, raycast: false);
             var f = bar.fill.rectTransform;

@@ -45,7 +45,7 @@ namespace LoversQuarrel
 
         // Icon-led rows. Returns the next free y.
         public static float IconList(Transform parent, IEnumerable<string> lines,
-            float x, float y, float w, float rowH, float size, Color color)
+            float x, float y, float w, float rowH, float size, Color? color = null)
         {
             // Blank or whitespace-only lines are skipped and do not advance y.
             foreach (string raw in lines)
@@ -54,13 +54,13 @@ namespace LoversQuarrel
                 if (row.Length == 0) continue;
                 SplitIcon(row, out string icon, out string text);
 
-                TextMeshProUGUI i = Label(parent, "Icon", icon, size * 1.15f, color,
+                TextMeshProUGUI i = Label(parent, "Icon", icon, size * 1.15f, color ?? Theme.Text,
                     TextAlignmentOptions.Center);
                 // The icon column is 1.8×size wide and the text starts at 2.1×size. With size 30
                 // that gives a 54 wide icon and text at x+63, width w-63.
                 i.rectTransform.Place(x, y, size * 1.8f, rowH);
 
-                TextMeshProUGUI t = Label(parent, "Text", text, size, color, TextAlignmentOptions.Left);
+                TextMeshProUGUI t = Label(parent, "Text", text, size, color ?? Theme.Text, TextAlignmentOptions.Left);
                 t.rectTransform.Place(x + size * 2.1f, y, w - size * 2.1f, rowH);
                 // Long text shrinks to as little as 60% of size instead of spilling past the row.
                 t.enableAutoSizing = true; t.fontSizeMin = size * 0.6f; t.fontSizeMax = size;
@@ -199,11 +199,11 @@ namespace LoversQuarrel
             return t;
         }
 
-        public static TextMeshProUGUI Label(Transform parent, string name, string text, float size, Color color,
+        public static TextMeshProUGUI Label(Transform parent, string name, string text, float size, Color? color = null,
             TextAlignmentOptions align = TextAlignmentOptions.Center, FontStyles style = FontStyles.Normal)
         {
             TextMeshProUGUI t = NewRect(name, parent).gameObject.AddComponent<TextMeshProUGUI>();
-            t.text = text; t.fontSize = size; t.color = color; t.alignment = align; t.fontStyle = style;
+            t.text = text; t.fontSize = size; t.color = color ?? Color.white; t.alignment = align; t.fontStyle = style;
             // Labels never block pointer events. The sprite asset lets <sprite> tags in the text
             // resolve.
             t.raycastTarget = false; t.spriteAsset = Art.Icons;
