@@ -32,6 +32,46 @@ namespace LoversQuarrel
             BuildItems(Area);
         }
 
+        /// <summary>The card offers: each card with its buy button under it.</summary>
+        void BuildOffers(RectTransform area)
+        {
+            const float scale = 0.7f;
+            var shelf = Shelf(area, "Cards", CardsBox, "🃏 Карты");
+            var cards = Roll(D.pool, D.offers);
+            float step = Mathf.Min(260f, (CardsBox.width - 48f) / Mathf.Max(1, cards.Count));
+            for (int i = 0; i < cards.Count; i++)
+            {
+                float x = (i - (cards.Count - 1) / 2f) * step;
+                var view = CardView.Create(shelf, cards[i], "Offer_" + i);
+                UIKit.Center(view, x, 28, CardView.Width, CardView.Height);
+                view.localScale = new Vector3(scale, scale, 1);
+                var slot = new Slot { card = cards[i], price = D.PriceOf(cards[i]) };
+                slot.buy = UIKit.Btn(shelf, "Buy_" + i, "", Theme.Good, () => Buy(slot), 30);
+                UIKit.Center(UIKit.Rt(slot.buy), x, -130, 200, 56);
+                slots.Add(slot);
+            }
+        }
+
+        /// <summary>Different pocket items drawn at random, each a tile with its buy button.</summary>
+        void BuildItems(RectTransform area)
+        {
+            var shelf = Shelf(area, "Items", ItemsBox, "👝 В карман");
+            var items = D.items.Where(i => i != null).Distinct().OrderBy(_ => UnityEngine.Random.value).Take(D.itemOffers).ToList();
+            for (int i = 0; i < items.Count; i++)
+            {
+                float x = (i - (items.Count - 1) / 2f) * (ItemTile + 20f);
+                var tile = UIKit.Panel(shelf, "Item_" + i, Theme.Panel);
+                UIKit.Center(tile.rectTransform, x, 12, ItemTile, ItemTile);
+                PocketBar.Fill(tile.transform, items[i], ItemTile);
+                var slot = new ItemSlot { item = items[i] };
+                slot.buy = UIKit.Btn(shelf, "BuyItem_" + i, "", Theme.Good, () => BuyItem(slot), 26);
+                UIKit.Center(UIKit.Rt(slot.buy), x, -110, ItemTile, 52);
+                itemSlots.Add(slot);
+            }
+            // Captions and interactable states right from the start.
+            Refresh();
+        }
+
         /// <summary>A titled shelf placed at section coordinates.</summary>
         public static RectTransform Shelf(RectTransform parent, string name, Rect box, string title)
         {
