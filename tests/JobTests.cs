@@ -294,7 +294,7 @@ namespace LoversQuarrel.Tests
             Assert.Equal(0f, evening.volume);
             Settings.SfxVolume = 0.5f;
             Sfx.Play("click", 0.6f, 1f, 0f, 0f);
-            Assert.Contains(Game.Instance.GetComponentsInChildren<AudioSource>(), a => a.lastOneShot.clip != null && a.lastOneShot.clip.name == "click" && Mathf.Approximately(a.lastOneShot.volume, 0.3f));
+            Assert.Contains(Game.Instance.GetComponentsInChildren<AudioSource>(), a => a.lastOneShot.clip != null && a.lastOneShot.clip.name == "click" && System.Math.Abs(a.lastOneShot.volume - 0.3f) < 1e-5f);
             Application.Quit();
             Engine.Reset();
             Assert.Equal(1, PlayerPrefs.GetInt("LoversQuarrel.MusicMuted"));

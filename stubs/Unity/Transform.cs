@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles
         {
-            get => localRotation.eulerAngles;
             set => localRotation = Quaternion.Euler(value);
         }
 
@@ -61,8 +60,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public int GetSiblingIndex() => parent != null ? parent.children.IndexOf(this) : 0;
 
         public void SetSiblingIndex(int index)
         {

@@ -20,8 +20,6 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public bool overrideSorting { get; set; }
-        public int sortingOrder { get; set; }
     }
 
     public class CanvasGroup : Behaviour
@@ -73,7 +71,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke()
         {
             foreach (var l in listeners.ToArray()) l();
@@ -84,7 +81,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg0)
         {
             foreach (var l in listeners.ToArray()) l(arg0);
