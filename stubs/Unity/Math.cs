@@ -194,9 +194,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) => rng = new System.Random(seed);
+        static readonly System.Random rng = new System.Random();
 
         /// <summary>From 0 to 1, both included.</summary>
         public static float value => (float)(rng.Next(0, 16777217) / 16777216.0);

@@ -40,15 +40,13 @@ namespace UnityEngine
         public int height { get; }
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; }
-        Color32[] pixels;
-
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
             this.width = width;
             this.height = height;
         }
 
-        public void SetPixels32(Color32[] colors) => pixels = colors;
+        public void SetPixels32(Color32[] colors) { }
         public void Apply() { }
     }
 
