@@ -211,8 +211,9 @@ namespace LoversQuarrel
         {
             // A display-only bar never changes interactable.
             if (onUse == null) return;
-            for (int i = 0; i < buttons.Count && i < run.pocket.Count; i++)
-                buttons[i].interactable = canUse == null || canUse(run.pocket[i]);
+            // Null entries have no button, so b walks the buttons as Refresh made them.
+            for (int i = 0, b = 0; b < buttons.Count && i < run.pocket.Count; i++)
+                if (run.pocket[i] != null) buttons[b++].interactable = canUse == null || canUse(run.pocket[i]);
         }
     }
 }

@@ -204,7 +204,11 @@ namespace LoversQuarrel.Tests
             Shift();
             Click("Btn_ToKitchen");
             Click("Btn_ToShop");
+            Run.pocket.Add(null);
+            Run.pocket.Add(((ChefShopData)Run.character.shop).items.First(p => p.kind == PocketKind.Shield));
             Click("Btn_ToFight");
+            for (int i = 0; i < 1000 && !((FightScreen)Screen).CanPlay; i++) { Find("Btn_BannerNext")?.onClick.Invoke(); Engine.Frame(); }
+            Assert.True(Find("Item_1").interactable);
             var screen = Evening();
             Assert.True(screen.Fight.Over);
             Assert.Equal(screen.Fight.Rounds, screen.Fight.Round);
