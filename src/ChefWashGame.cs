@@ -89,9 +89,9 @@ namespace LoversQuarrel
             if (!here) return;
             s.icon.text = s.dish.emoji;
             // грязнее — тем плотнее налёт
-            float done = Mathf.Clamp01(s.left / s.total);
+            float dirtLeft = Mathf.Clamp01(s.left / s.total);
             var c = s.grime.color;
-            c.a = 0.85f * done;
+            c.a = 0.85f * dirtLeft;
             s.grime.color = c;
             s.bar.Set(s.left, s.total);
         }

@@ -42,9 +42,9 @@ namespace LoversQuarrel
             float x, float y, float w, float h, bool detailed)
         {
             bool known = run.IsKnown(trait);
-            bool like = trait.reactions.Any(r => !r.like);   // any reaction she dislikes tints the row
+            bool dislike = trait.reactions.Any(r => !r.like);   // any reaction she dislikes tints the row
             // An unknown trait always gets the hidden tint, whatever its reactions.
-            var line = UIKit.Panel(panel, "Line", !known ? HiddenRow : like ? DislikeRow : LikeRow, true);
+            var line = UIKit.Panel(panel, "Line", !known ? HiddenRow : dislike ? DislikeRow : LikeRow, true);
             UIKit.Place(line.rectTransform, x, y, w, h);
 
             if (!known)
@@ -178,8 +178,8 @@ namespace LoversQuarrel
 
             // Both tops line up at half the taller height plus 30. With heights 700 and 400 the
             // top is 380, so her centre is at 30 and mine at 180.
-            float barH = Mathf.Max(her.sizeDelta.y, mine.sizeDelta.y);
-            float top = barH / 2f + 30f;
+            float tallest = Mathf.Max(her.sizeDelta.y, mine.sizeDelta.y);
+            float top = tallest / 2f + 30f;
             her.anchoredPosition = new Vector2(her.anchoredPosition.x, top - her.sizeDelta.y / 2f);
             mine.anchoredPosition = new Vector2(mine.anchoredPosition.x, top - mine.sizeDelta.y / 2f);
 

@@ -750,8 +750,8 @@ namespace LoversQuarrel
                 RefreshCounters();
                 RefreshHer();
 
-                var (actorKey, lineKey, bubble) = Acting.HerLine(turn, Fight.Want);
-                her.Set(actorKey, lineKey);
+                var (herPose, herFace, bubble) = Acting.HerLine(turn, Fight.Want);
+                her.Set(herPose, herFace);
                 her.Bump();
                 myBubble.Hide();
                 if (turn.skipped)
@@ -769,8 +769,8 @@ namespace LoversQuarrel
                 }
                 RefreshButtons();
 
-                var (listenOn, listenKey) = Acting.MyListening(turn);
-                me.Set(listenOn, listenKey);
+                var (myPose, myFace) = Acting.MyListening(turn);
+                me.Set(myPose, myFace);
 
                 // Her line is shown first. The bar and the loss pop-up follow after the pause.
                 yield return Beat(0.7f);
@@ -866,8 +866,8 @@ namespace LoversQuarrel
 
         IEnumerator ShowPlay(PlayResult p)
         {
-            var (mineOn, mineKey) = Acting.MyPlay(p);
-            me.Set(mineOn, mineKey);
+            var (myPose, myFace) = Acting.MyPlay(p);
+            me.Set(myPose, myFace);
             me.Bump();
             herBubble.Hide();
             myBubble.Say(p.card.title, BubbleKind.Normal, null);
@@ -882,8 +882,8 @@ namespace LoversQuarrel
             PlayOutcome(p);
             bar.Set(Run.relation, Run.balance.maxRelation, false);
 
-            var (herOn, herKey) = Acting.HerReaction(p);
-            her.Set(herOn, herKey);
+            var (herPose, herFace) = Acting.HerReaction(p);
+            her.Set(herPose, herFace);
 
             if (p.rating.blocked)
                 Pop(BarPos, Names.Blocked, Theme.Bad, 64f);

@@ -83,7 +83,7 @@ namespace LoversQuarrel
             // Checked again because the button state only reflects the last Refresh.
             if (!CanCook(r)) return;
             // Spends ingredients by adding negative counts.
-            foreach (var item in r.ingredients.Where(g => g.item != null)) Run.AddItem(item.item, -item.count);
+            foreach (var ingredient in r.ingredients.Where(g => g.item != null)) Run.AddItem(ingredient.item, -ingredient.count);
             // A fresh copy each time, so cooking twice adds two separate cards.
             var made = RunState.SingleUseCopy(r.dish);
             Run.deck.Add(made);
