@@ -339,10 +339,10 @@ namespace LoversQuarrel
 
         Rect TableRect()
         {
-            float w = 256f;
+            float w = CardView.Width * PileScale + 40f;
             // The pile anchor itself is only 10×10, so a fixed card-sized box around TablePos is
             // framed instead.
-            float h = 344.19998f;
+            float h = CardView.Height * PileScale + 40f;
             return new Rect(TablePos.x - w / 2, TablePos.y - h / 2, w, h);
         }
 
@@ -633,7 +633,7 @@ namespace LoversQuarrel
             if (hand.Count == 0) return;
 
             // Cards spread over the strip, overlapping as the hand grows.
-            const float cardW = 240f;
+            const float cardW = CardView.Width;
             // Cards sit at most 260 apart (a 20 gap). When the hand is wider, they squeeze so the
             // whole fan spans HandLeft..HandRight (1175 = 935 + one 240 card). For 4 cards, 935/3
             // ≈ 312, so 260 is used. For 6 cards the stride is 187 and the cards overlap. A single

@@ -25,7 +25,7 @@ namespace LoversQuarrel
         public static HandCard Create(Transform parent, CardData card, int index, float x, float y, float scale, CardRating rating, Action<HandCard> onClick, bool slideIn)
         {
             var hit = UIKit.Img(parent, "Hand_" + index, Color.clear, raycast: true);
-            UIKit.Center(hit.rectTransform, x, y, 240 * scale, 338 * scale);
+            UIKit.Center(hit.rectTransform, x, y, CardView.Width * scale, CardView.Height * scale);
 
             var behaviour = hit.gameObject.AddComponent<HandCard>();
             behaviour.Card = card;
@@ -34,13 +34,13 @@ namespace LoversQuarrel
 
             // With slideIn the view starts 420 units below its slot, and Update's lerp brings it
             // up into place.
-            var view = UIKit.Center(UIKit.NewRect("View", hit.transform), 0, slideIn ? -420 : 0, 240, 338);
+            var view = UIKit.Center(UIKit.NewRect("View", hit.transform), 0, slideIn ? -420 : 0, CardView.Width, CardView.Height);
             view.localScale = Vector3.one * scale;
             behaviour.view = view;
 
             if (rating.matched)
                 UIKit.Center(UIKit.Panel(view, "MatchFrame", Theme.Energy, false).rectTransform, 0, 0, 258, 356);
-            UIKit.Center(CardView.Create(view, card, "Card", rating), 0, 0, 240, 338);
+            UIKit.Center(CardView.Create(view, card, "Card", rating), 0, 0, CardView.Width, CardView.Height);
 
             var group = view.gameObject.AddComponent<CanvasGroup>();
             // A blocked card is only dimmed. Its clicks still reach onClick.

@@ -61,7 +61,7 @@ namespace LoversQuarrel
         {
             // Preview only. This copy never enters the deck.
             var plate = CardView.Create(Root, RunState.SingleUseCopy(recipe.dish), "Dish_" + index);
-            UIKit.Center(plate, x, 92, 240, 338);
+            UIKit.Center(plate, x, 92, CardView.Width, CardView.Height);
 
             var need = UIKit.Label(Root, "Need_" + index, "", 34, Theme.TextLight, TextAlignmentOptions.Center, FontStyles.Bold);
             UIKit.Center(need.rectTransform, x, -112, w, 56);

@@ -28,7 +28,7 @@ namespace LoversQuarrel
             Outline(version);
 
             // Туториал — первый запуск предлагает, но не навязывает.
-            if (PlayerPrefs.GetInt("LoversQuarrel.TutorialSeen", 0) == 0 && !AutoPilot.Requested) AskTutorial();
+            if (PlayerPrefs.GetInt(FightScreen.TutorialSeenKey, 0) == 0 && !AutoPilot.Requested) AskTutorial();
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace LoversQuarrel
             float w = (820 - pad * 2 - gap) / 2, by = 420 - pad - 96;
             UIKit.Place(UIKit.Rt(UIKit.Btn(box, "Btn_SkipTutorial", "Пропустить", Theme.PanelDark, () =>
             {
-                PlayerPrefs.SetInt("LoversQuarrel.TutorialSeen", 1);
+                PlayerPrefs.SetInt(FightScreen.TutorialSeenKey, 1);
                 // Saved at once so the choice persists even if the game is closed right after.
                 PlayerPrefs.Save();
                 Destroy(ask.gameObject);
