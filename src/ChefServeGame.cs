@@ -96,7 +96,7 @@ namespace LoversQuarrel
                 guest.left -= dt;
                 guest.patience.Set(guest.left, guest.total);
                 // Leave clears dish, so each guest is counted as lost only once.
-                if (guest.left <= 0f) { lost++; Sfx.Play("guest_angry", 1f, 1f, 0.04f, 0.05f); Leave(guest, $"😠 ушёл", Theme.Bad); }
+                if (guest.left <= 0f) { lost++; Sfx.Play("guest_angry", 1f, 1f, 0.04f, 0.05f); Leave(guest, "😠 ушёл", Theme.Bad); }
             }
         }
 

@@ -12,8 +12,7 @@ namespace LoversQuarrel
     {
         public override void Build()
         {
-            var won = Run.won;
-            if (won)
+            if (Run.won)
             {
                 Backdrop("bg_apartment_evening", 0.6f);
                 Header("Вы вместе 💞", 290, 110, Theme.Good);

@@ -29,10 +29,10 @@ namespace LoversQuarrel
             if (art == null) return;
             var bg = UIKit.Img(Root, "Backdrop", Color.white, art, false);
             UIKit.Stretch(bg.rectTransform, 0, 0, 0, 0);
-            var fit = bg.gameObject.AddComponent<UnityEngine.UI.AspectRatioFitter>();
+            var fit = bg.gameObject.AddComponent<AspectRatioFitter>();
             // EnvelopeParent keeps the art's aspect ratio and covers the whole canvas, cropping
             // the edges instead of letterboxing.
-            fit.aspectMode = UnityEngine.UI.AspectRatioFitter.AspectMode.EnvelopeParent;
+            fit.aspectMode = AspectRatioFitter.AspectMode.EnvelopeParent;
             fit.aspectRatio = art.rect.width / art.rect.height;
             // Moved to index 0 so it draws behind anything Build() added earlier.
             bg.transform.SetAsFirstSibling();

@@ -191,7 +191,7 @@ namespace LoversQuarrel
             // Only tiles of 150 or larger get a title line. The effect text takes the remaining
             // height: size 150 leaves 45.5, size 100 leaves 49.
             bool wide = size >= 150f;
-            UIKit.Place(UIKit.Label(tile, "Icon", item.emoji, size * (wide ? 0.34f : 0.34f), Color.white, TextAlignmentOptions.Center, FontStyles.Normal).rectTransform, 0, size * 0.03f, size, size * (wide ? 0.42f : 0.44f));
+            UIKit.Place(UIKit.Label(tile, "Icon", item.emoji, size * 0.34f, Color.white, TextAlignmentOptions.Center, FontStyles.Normal).rectTransform, 0, size * 0.03f, size, size * (wide ? 0.42f : 0.44f));
             float y = size * (wide ? 0.46f : 0.47f);
             if (wide)
             {

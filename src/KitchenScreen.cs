@@ -65,7 +65,7 @@ namespace LoversQuarrel
 
             var need = UIKit.Label(Root, "Need_" + index, "", 34, Theme.TextLight, TextAlignmentOptions.Center, FontStyles.Bold);
             UIKit.Center(need.rectTransform, x, -112, w, 56);
-            GameScreen.Outline(need);
+            Outline(need);
             var cook = UIKit.Btn(Root, "Cook_" + index, "Приготовить", Theme.Good, () => Cook(recipe));
             UIKit.Center(UIKit.Rt(cook), x, -196, w - 40, 80);
             // Kept so Refresh can update counts and buttons without rebuilding the layout.

@@ -19,7 +19,7 @@ namespace LoversQuarrel
             if (FindAnyObjectByType<AudioListener>() == null) gameObject.AddComponent<AudioListener>();
             active = MakeSource();
             fading = MakeSource();
-            muted = UnityEngine.PlayerPrefs.GetInt(MuteKey, 0) == 1;
+            muted = PlayerPrefs.GetInt(MuteKey, 0) == 1;
         }
 
         private AudioSource MakeSource()
@@ -42,7 +42,7 @@ namespace LoversQuarrel
             current = track;
             // The old active source becomes the fading one and fades out in Update, while the new
             // track starts from silence.
-            var tmp = active; active = fading; fading = tmp;
+            (active, fading) = (fading, active);
             active.clip = clip;
             active.time = 0f;
             active.volume = 0f;
@@ -55,7 +55,7 @@ namespace LoversQuarrel
             if (kb != null && kb.mKey.wasPressedThisFrame)
             {
                 muted = !muted;
-                UnityEngine.PlayerPrefs.SetInt(MuteKey, muted ? 1 : 0);
+                PlayerPrefs.SetInt(MuteKey, muted ? 1 : 0);
             }
             float target = MaxVolume * Settings.MusicVolume;
             // At 60 fps with MaxVolume 0.5, step is about 0.0069 per frame.

@@ -110,7 +110,7 @@ namespace LoversQuarrel
             percent.text = $"{Mathf.RoundToInt(value * 100)}%";
             slider.onValueChanged.AddListener(v => { onChange(v); percent.text = $"{Mathf.RoundToInt(v * 100)}%"; });
             // Fires once on release rather than on every drag step.
-            if (onRelease != null) ((Component)slider).gameObject.AddComponent<PointerUpRelay>().onUp = onRelease;
+            if (onRelease != null) slider.gameObject.AddComponent<PointerUpRelay>().onUp = onRelease;
         }
 
         private class PointerUpRelay : MonoBehaviour, UnityEngine.EventSystems.IPointerUpHandler

@@ -35,13 +35,13 @@ namespace LoversQuarrel
         public const float Margin = 40f, Pad = 24f, ScreenHalfW = 960f, ScreenHalfH = 540f;
 
         // Centre coordinates for a box whose outer edge sits Margin inside the screen edge.
-        public static float BottomY(float h) => UIKit.Margin - ScreenHalfH + h / 2;
+        public static float BottomY(float h) => Margin - ScreenHalfH + h / 2;
         /// <summary>
         /// Example: LeftX(400) = 40 - 960 + 200 = -720, so the left edge lands at -920, 40 inside
         /// the -960 edge.
         /// </summary>
-        public static float LeftX(float w) => UIKit.Margin - ScreenHalfW + w / 2;
-        public static float RightX(float w) => ScreenHalfW - UIKit.Margin - w / 2;
+        public static float LeftX(float w) => Margin - ScreenHalfW + w / 2;
+        public static float RightX(float w) => ScreenHalfW - Margin - w / 2;
 
         // Icon-led rows. Returns the next free y.
         public static float IconList(Transform parent, IEnumerable<string> lines,
@@ -392,7 +392,7 @@ namespace LoversQuarrel
             ScrollRect sr = rt.gameObject.AddComponent<ScrollRect>();
             sr.horizontal = false; sr.movementType = ScrollRect.MovementType.Clamped;
             // Each wheel step moves the content 40 units.
-            sr.scrollSensitivity = UIKit.Margin;
+            sr.scrollSensitivity = 40f;
 
             RectTransform content = NewRect("Content", rt);
             content.anchorMin = new Vector2(0, 1); content.anchorMax = Vector2.one;
